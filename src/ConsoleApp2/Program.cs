@@ -12,7 +12,7 @@ namespace ConsoleApp2
         {
             FileSystemWatcher watcher = new FileSystemWatcher()
             {
-                Path = @"C:\Users\Station User\Desktop\Blood Lab 1 FTP\Bloodsuite",
+                Path = args.Length > 0 ? args[0] : @"C:\Users\Station User\Desktop\Blood Lab 1 FTP\Bloodsuite",
                 Filter = "*.csv"
             };
             watcher.Created += OnChanged;
