@@ -38,15 +38,19 @@ namespace ConsoleApp2
                 var pNumber = parts[0];
                 var activationCode = parts[1];
                 var panel = parts[2];
-                SendZplOverUsb(pNumber, activationCode, panel);
+                if (!SendZplOverUsb(pNumber, activationCode, panel))
+                {
+                    return;
+                }
             }
             File.Delete(e.FullPath);
         }
-        static void SendZplOverUsb(string pNumber, string activationCode, string panel)
+        static bool SendZplOverUsb(string pNumber, string activationCode, string panel)
         {
-            Connection printerConnection = new UsbConnection(UsbDiscoverer.GetZebraUsbPrinters()[0].ToString());
+            Connection printerConnection = null;
             try
             {
+                printerConnection = new UsbConnection(UsbDiscoverer.GetZebraUsbPrinters()[0].ToString());
                 printerConnection.Open();
 
                 var zpl = "^XA^PW319^FT29,106^A0N,29,28^FH\\^FD%Test%^FS^FT210,43^A0N,33,33^FH\\^FDHS^FS^BY2,3,30^FT29,77^BCN,,N,N^FD>:%Labornummer%^FS^FT29,43^A0N,33,33^FH\\^FD%Labornummer%^FS^FT177,106^A0N,29,28^FH\\^FD%Test-ID%^FS^PQ1,0,1,Y^XZ";
@@ -55,15 +59,17 @@ namespace ConsoleApp2
                 zpl = zpl.Replace("%Test-ID%", activationCode);
                 zpl = zpl.Replace("%Labornummer%", pNumber);
                 printerConnection.Write(System.Text.Encoding.UTF8.GetBytes(zpl));
+                return true;
             }
-            catch (ConnectionException e)
+            catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
             }
             finally
             {
-                printerConnection.Close();
+                printerConnection?.Close();
             }
+            return false;
         }
     }
 }

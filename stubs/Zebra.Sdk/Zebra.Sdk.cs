@@ -1,5 +1,5 @@
-// Stands in for Zebra's Link-OS SDK and the USB printer: the printer is the device file that
-// ZEBRA_USB_PRINTER names (default /dev/usb/lp0, where Linux puts one), and raw ZPL written there prints.
+// Stands in for Zebra's Link-OS SDK and the USB printer: the file that ZEBRA_USB_PRINTER names
+// (default /dev/usb/lp0), which takes raw ZPL.
 using System;
 using System.IO;
 
