@@ -18,22 +18,23 @@ namespace ConsoleApp2.Tests
         {
             var folder = Directory.CreateTempSubdirectory().FullName;
             var printer = folder + "/printer";
+            var kept = folder + "/kept.csv";
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "ConsoleApp2.dll"));
             start.ArgumentList.Add(folder);
             start.Environment["ZEBRA_USB_PRINTER"] = printer;
             using var program = Process.Start(start);
             Thread.Sleep(5000);
-            File.WriteAllText(folder + "/kept.csv", "P0;X0;CBC\n");
+            File.WriteAllText(kept, "P0;X0;CBC\n");
             Thread.Sleep(3000);
             File.WriteAllText(printer, "");
-            var csv = Path.Combine(folder, "export.csv");
+            var csv = folder + "/export.csv";
             File.WriteAllText(csv, "Labornummer;Test-ID;Test\nP100;A1;CBC\nP200;B2;Ferritin\nP300;C3\n");
             Thread.Sleep(3000);
             program.StandardInput.WriteLine();
             Assert.True(program.WaitForExit(5000));
             Assert.False(File.Exists(csv));
-            Assert.True(File.Exists(folder + "/kept.csv"));
+            Assert.True(File.Exists(kept));
             Assert.Equal(Label("P100", "A1", "CBC") + Label("P200", "B2", "Ferritin"), File.ReadAllText(printer));
         }
     }
